@@ -123,7 +123,7 @@ namespace POPsService
 
         private void Disconnnect()
         {
-            
+            POPsAPI.Initializer.CommonucationCenter?.Disconnect();
         }
 
         public static void WriteLog(string log)

@@ -46,6 +46,11 @@ namespace POPsAPI.Common
             Running = true;
             return Task.CompletedTask;
         }
+
+        public void Disconnect()
+        {
+            Running = false;
+        }
     }
 }
 

@@ -42,11 +42,12 @@ namespace POPsService.Tests
 
         string EventLog() => Directory.Exists(events) ? string.Concat(Directory.GetFiles(Path.Combine(events, "Application"), "*.log").Select(File.ReadAllText)) : "";
 
-        void StartWithoutKey()
+        POPsService StartWithoutKey()
         {
-            Start(db);
+            var service = Start(db);
             Wait(() => File.Exists(db) && Sql("SELECT count(*) FROM sqlite_master WHERE name = 'REGINFO'") == "1");
             Thread.Sleep(1000);
+            return service;
         }
 
         [Fact]
@@ -63,6 +64,15 @@ namespace POPsService.Tests
         {
             StartWithoutKey();
             Assert.Equal("", EventLog());
+            Assert.False(POPsAPI.Initializer.CommonucationCenter.Running);
+        }
+
+        [Fact]
+        public void StopDisconnectsTheCenter()
+        {
+            var service = StartWithoutKey();
+            POPsAPI.Initializer.CommonucationCenter.InitAsync(true);
+            service.Stop();
             Assert.False(POPsAPI.Initializer.CommonucationCenter.Running);
         }
 
